@@ -47,7 +47,7 @@ public class WaterController : MonoBehaviour
         // if we are sinking, need to lower the level
         if (isSinking) {
             // Sinking lowers by sinkRate plus the constant 0.002 drain per frame.
-            waterLevel -= sinkRate - increaseThreshold;
+            waterLevel -= sinkRate + increaseThreshold;
             sinkTime -= Time.deltaTime;
             if (sinkTime <= 0) {
                 isSinking = false;

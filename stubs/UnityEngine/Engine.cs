@@ -129,14 +129,18 @@ namespace UnityEngine
             float velocity = body.velocity[axis];
             position[axis] += velocity * step;
             var own = body.GetComponent<BoxCollider2D>();
-            if (own is { enabled: true, isTrigger: false })
-                foreach (var wall in Boxes().Where(b => !b.isTrigger && b.gameObject != body.gameObject))
-                    if (Overlap((Vector3)position + own.offset, own.size, Center(wall), wall.size))
-                    {
-                        float reach = (own.size[axis] + wall.size[axis]) / 2 + gap;
-                        position[axis] = Center(wall)[axis] - own.offset[axis] + (velocity > 0 ? -reach : reach);
-                        body.velocity[axis] = 0;
-                    }
+            var walls = own is { enabled: true, isTrigger: false } ? Boxes().Where(b => !b.isTrigger && b.gameObject != body.gameObject) : [];
+            foreach (var wall in walls)
+            {
+                // Coming within the gap counts as reaching the edge, so that a body at rest stays still.
+                var reaching = own.size;
+                reaching[axis] += 2 * gap;
+                if (!Overlap((Vector3)position + own.offset, reaching, Center(wall), wall.size))
+                    continue;
+                float reach = (own.size[axis] + wall.size[axis]) / 2 + gap;
+                position[axis] = Center(wall)[axis] - own.offset[axis] + (velocity > 0 ? -reach : reach);
+                body.velocity[axis] = 0;
+            }
             body.transform.position = position;
         }
 
