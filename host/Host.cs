@@ -90,7 +90,8 @@ public static class Host
         "Start" => "StartGame",
         "Instructions" => "CheckInstructions",
         "Credits" => "CheckCredits",
-        _ => "QuitGame",
+        "Quit" => "QuitGame",
+        _ => "",
     });
 
     public static string Status()

@@ -23,7 +23,7 @@ namespace UnityEngine
             Physics2D.Simulate(deltaTime);
 
             var behaviours = objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
-            foreach (var behaviour in behaviours.Where(b => !b.started).ToList())
+            foreach (var behaviour in behaviours.Where(b => !b.started))
                 if (Running(behaviour))
                 {
                     behaviour.started = true;
