@@ -14,6 +14,8 @@ public static class Host
     public const float Frame = 0.02f;
     public static bool quit;
 
+    static Host() => Application.quitting += () => quit = true;
+
     public static void Main()
     {
         Start();
@@ -36,7 +38,6 @@ public static class Host
     public static void Start()
     {
         Scenes.Register();
-        Application.quitting += () => quit = true;
         SceneManager.LoadScene("Title");
         Engine.Step(Frame);
         Engine.Step(Frame);
