@@ -7,6 +7,6 @@ public class AnimationAutoDestroy : MonoBehaviour
     {
         // Removes this object 0.6 seconds after it spawns, so the one-shot animation has time to
         // finish.
-        Destroy(gameObject, (float) 0.6);
+        Destroy(gameObject, 0.6f);
     }
 }
